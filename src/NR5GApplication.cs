@@ -98,6 +98,46 @@ namespace Agilent.SA.NR5G
 				InitializeComponent(factoryMgr);
 			}	
 		}
+
+		/// <summary>
+		/// Creates the mode's own parameters: the carrier layout, its sub-blocks and interference
+		/// settings, the radio device, the link type and the data source. Defaults describe one measured
+		/// 5 MHz carrier on a BTS.
+		/// </summary>
+		private void InitializeComponent(StateFactoryManager factoryMgr)
+		{
+			int maxCc = ApplicationFramework.MaxComponentCarriers;
+			factoryMgr.CreateFrequencyParameter("CenterFreqOffset", 0, -1e12, 1e12);
+			factoryMgr.CreateFrequencyParameter("CarrierRefFreq", 1e9, 0, 1e12);
+			factoryMgr.CreateFrequencyParameter("NR5GRFBWCenterFrequency", 1e9, 0, 1e12);
+			factoryMgr.CreateFrequencyParameter("FrequencyValueFormatter", 0, -1e12, 1e12);
+			factoryMgr.CreateIntParameter("NumComponentCarriers", 1, 1, maxCc);
+			factoryMgr.CreateEnumParameter("SelectedComponentCarrier", LteAdvComponentCarrier.CC0);
+			factoryMgr.CreateBooleanParameterArray("MeasureCarrier", maxCc, true);
+			factoryMgr.CreateFrequencyParameterArray("ComponentCarrierFreqOffsetArray", maxCc, 0, -1e10, 1e10);
+			factoryMgr.CreateEnumParameterArray("MccMeasCcBWArray", maxCc, NR5GBWType.MHZ_5);
+			factoryMgr.CreateEnumParameterArray("ModeDemodMirrorSpectrumArray", maxCc, Measurements.LteAdvEvmCommon.SpectrumOrderType.Normal);
+			factoryMgr.CreateEnumParameterArray("ModeUlDlAlloc", maxCc, LteUlDlAllocationType.Config0);
+			IEnumParameterArray dwGPUpLenConfig = factoryMgr.CreateEnumParameterArray("ModeDwGPUpLenConfig", maxCc, LteDwGPUpConfigType.Config0);
+			for (int i = 0; i < maxCc; i++)
+				SetDwGPUpLenConfigState(dwGPUpLenConfig[i]);
+			factoryMgr.CreateFrequencyParameterArray("SubBlockBandWidth", maxCc, DefaultValueCHPIntegBw, -1e10, 1e10);
+			factoryMgr.CreateFrequencyParameterArray("SubBlockCenterFreq", maxCc, 1e9, -1e10, 1e10);
+			factoryMgr.CreateFrequencyParameter("SubBlockGap", 0, -1e10, 1e10);
+			factoryMgr.CreateEnumParameter("CarrierAllocation", NR5GCarrierAllocType.Contiguous);
+			factoryMgr.CreateEnumParameter("AllocationBreakPoint", LteAdvComponentCarrier.CC0);
+			factoryMgr.CreateBooleanParameter("InterferencePwrPresent", false);
+			factoryMgr.CreateFrequencyParameter("InterferenceSpan", DefaultValueCHPIntegBw, 0, 1e10);
+			factoryMgr.CreateEnumParameter("InterferenceRegion", NR5GInterferenceRegionType.Inside);
+			factoryMgr.CreateEnumParameter("InterferenceOffsetSide", NR5GInterferenceOffsetSide.UpperSide);
+			factoryMgr.CreateFrequencyParameter("InterferenceFreqOffset", 0, -1e10, 1e10);
+			factoryMgr.CreateEnumParameter("Radio Device", RadioDevice.BTS);
+			factoryMgr.CreateEnumParameter("DemodLinkType", LteLinkType.Downlink);
+			m_extGainValueSelect = factoryMgr.CreateEnumParameter("ExtGainValueSelect", ExtGain.BTS);
+			m_dataSource = factoryMgr.CreateEnumParameter("DataSource", DataSourceSoapp.Inputs);
+			m_calcClimitsFail = new CalcClimitsFail();
+			m_calcDataCompPeak = new CalcDataCompPeak(this);
+		}
 		#endregion Constructors
 
 		#region Public Methods...
@@ -140,6 +180,7 @@ namespace Agilent.SA.NR5G
 			m_acprMeasurement.SetupHandler(IsImmSweepAllowed, true, 0, false, OnOffAuto.Off);
 			AddMeasurement(m_acprMeasurement);
 
+			InitVsaApplicationCommon(DataDictionary);
 			var measConfig = CreateIqMeasConfig();
 			measConfig.SupportAuxWB = true;
 			measConfig.SupportAmpcor = true;
@@ -706,6 +747,10 @@ namespace Agilent.SA.NR5G
 			m_calcDataCompPeak.AddScpi(theTree);
 
 			base.AddScpi(theTree);
+			AddCCSublockScpi();
+			AddRecallScpi(":MMEMory:LOAD", "MASK", DoLoadPresetMask);
+			AddRecallScpi(":MMEMory:LOAD", "CCSetup", LoadCCSetupParams);
+			AddRecallScpi(":MMEMory:LOAD", "BWCC", LoadCCSetupParamsBwcc);
 
 			// So INIT:PAU and INIT:RES remain unchanged
 			base.AddInitPauResCommands(theTree);
