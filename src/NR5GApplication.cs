@@ -896,10 +896,10 @@ namespace Agilent.SA.NR5G
 		{
 			// Support legacy state files
 			bool isLegacyConfig = false;
-			// A file saved under the legacy application name takes this branch instead of the
-			// normal restore. Only a legacy file that carries "DemodBW" is restored here in full;
-			// the other legacy keys are applied individually and then the method returns without
-			// calling the base restore.
+			// A file saved under the legacy application name takes this branch first. Only a
+			// legacy file that carries "DemodBW" is restored here in full and returns without the
+			// normal restore; otherwise the legacy keys are applied individually and the normal
+			// restore below follows.
 			if (data.Contains(LegacyApplicationName))
 			{
 				Hashtable hash = data[LegacyApplicationName] as Hashtable;
@@ -940,7 +940,6 @@ namespace Agilent.SA.NR5G
 					return;
 				}
 			}
-			else
 			{
 				// A file that has neither the legacy name nor this application's table is ignored,
 				// and nothing is restored.

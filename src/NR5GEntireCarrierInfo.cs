@@ -328,11 +328,11 @@ namespace Agilent.SA.NR5G
             {
                 var rfBw = RFBW;
                 // Builds a compact label with the fraction written after the "M". For example,
-                // 100e6 gives "100MHz" and 20.5e6 gives decimal 500000, trimmed to "5", so
-                // "20M5Hz".
+                // 100e6 gives "100MHz", 20.5e6 gives decimal 500000, trimmed to "5", so "20M5Hz",
+                // and 20.05e6 gives 50000, padded to "050000" and trimmed to "05", so "20M05Hz".
                 var quotient = (int)Math.Floor(rfBw / 1e6);
                 var decimalValue = (int)Math.Floor(rfBw) - quotient * 1000000;
-                return "" + quotient + "M" + (decimalValue == 0 ? "" : decimalValue.ToString().Trim('0')) + "Hz";
+                return "" + quotient + "M" + (decimalValue == 0 ? "" : decimalValue.ToString().PadLeft(6, '0').TrimEnd('0')) + "Hz";
             }
         }
 

@@ -37,7 +37,7 @@ namespace Agilent.SA.NR5G
         {
             get
             {
-                return _data.SafeGet<IEnumParameter>("DemodLTELinkType");
+                return _data.SafeGet<IEnumParameter>("DemodLinkType");
             }
         }
 
@@ -103,7 +103,7 @@ namespace Agilent.SA.NR5G
         /// </summary>
         public IFrequencyParameter RFBWCenterFrequencyParameter(IDataDictionary measDataDic)
         {
-            return measDataDic.SafeGet<IFrequencyParameter>("LteAdvRFBWCenterFrequency");
+            return measDataDic.SafeGet<IFrequencyParameter>("NR5GRFBWCenterFrequency");
         }
 
         public bool InterferencePresent
@@ -320,7 +320,7 @@ namespace Agilent.SA.NR5G
 
         public IEnumParameter DemodLteBw(int paramSetIndex)
         {
-            IEnumParameterArray result = _data.SafeGet<IEnumParameterArray>("ModeDemodLTEBW");
+            IEnumParameterArray result = _data.SafeGet<IEnumParameterArray>("MccMeasCcBWArray");
             // The parameter set index selects an element from the per-carrier bandwidth array, so
             // it must lie within that array's length.
             return result[paramSetIndex];

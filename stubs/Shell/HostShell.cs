@@ -3,7 +3,7 @@
 // it, then takes lines from standard input until its end, and stops and disposes the mode:
 //   SCPI lines (starting with ':', '[' or '*'); NAME? / NAME[i]? / DICT/NAME? and NAME = VALUE (the front panel);
 //   ENTRY.Member? / ENTRY.Method(args)? (what the host's multi-carrier measurements ask of "EntireCarrierInfo"
-//   and "CommonParametersAdapterRef").
+//   and "CommonParametersAdapterRef"; ENTRY may also name a property of the mode, e.g. CurrentMeasurement).
 using System;
 using System.Collections;
 using System.Configuration;
@@ -53,7 +53,7 @@ namespace HostShell
 					return Application.ExecuteScpi(line);
 				Match call = Regex.Match(line, @"^(\w+)\.(\w+)(?:\((.*)\))?\?$");
 				if (call.Success)
-					return Call(Application.DataDictionary[call.Groups[1].Value], call.Groups[2].Value, call.Groups[3]);
+					return Call(Application.DataDictionary[call.Groups[1].Value] ?? typeof(NR5GApplication).GetProperty(call.Groups[1].Value)?.GetValue(Application), call.Groups[2].Value, call.Groups[3]);
 				Match set = Regex.Match(line, @"^(.+?)\s*=\s*(.+)$");
 				if (set.Success)
 				{
