@@ -9,7 +9,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using Agilent.SA.Common.Extensions;
-using Agilent.SA.Common.Log;
 using Agilent.SA.Framework.Core;
 using Agilent.SA.InstInterfaces;
 using Agilent.SA.Instrument.Shared;
@@ -94,7 +93,8 @@ namespace Agilent.SA.Common.Log
 {
 	public static class Log
 	{
-		public static void Error(string message) => Console.WriteLine("ERROR: " + message);
+		/// <summary>An error line as the host shows it.</summary>
+		public static string Error(string message) => "ERROR: " + message;
 	}
 }
 

@@ -127,7 +127,6 @@ namespace Keysight.SA.Data
 		protected virtual T Coerce(T value) => value;
 		protected virtual T Convert(object value) => (T)System.Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
 		public virtual void Preset() => Value = DefaultValue;
-		public override string ToString() => Value?.ToString();
 	}
 
 	public class BooleanParameter : Parameter<bool>, IOnOffParameter
@@ -195,7 +194,7 @@ namespace Keysight.SA.Data
 				Members[member.ToString()] = new EnumMemberInfo(member);
 		}
 
-		public Type EnumType { get; }
+		private Type EnumType { get; }
 		public IDictionary Members { get; }
 
 		protected override object Convert(object value)
@@ -329,10 +328,7 @@ namespace Keysight.SA.Data
 		public StateFactoryManager(IDataDictionary dictionary, ScpiExtender scpiExtender)
 		{
 			_dictionary = dictionary;
-			ScpiExtender = scpiExtender;
 		}
-
-		public ScpiExtender ScpiExtender { get; }
 
 		private T Add<T>(string name, T item)
 		{
@@ -408,21 +404,12 @@ namespace Keysight.SA.Data.Serializers
 
 namespace Keysight.SA.Data.Validators
 {
-	public class Accuracy
-	{
-		public Accuracy(bool isFixed, int digits)
-		{
-			IsFixed = isFixed;
-			Digits = digits;
-		}
-
-		public bool IsFixed { get; }
-		public int Digits { get; }
-	}
+	/// <summary>How many digits a value is shown with; the stand-in shows values in full.</summary>
+	public class Accuracy { }
 
 	public static class AccuracyFactory
 	{
-		public static Accuracy Fixed(int digits) => new Accuracy(true, digits);
-		public static Accuracy Complex(int digits) => new Accuracy(false, digits);
+		public static Accuracy Fixed(int digits) => new Accuracy();
+		public static Accuracy Complex(int digits) => new Accuracy();
 	}
 }

@@ -37,12 +37,7 @@ namespace Agilent.SA.Types.ValueSet
 {
 	public class DataRegistersStep
 	{
-		public DataRegistersStep(int count)
-		{
-			Count = count;
-		}
-
-		public int Count { get; }
+		public DataRegistersStep(int count) { }
 	}
 }
 
@@ -227,12 +222,11 @@ namespace Agilent.SA.Measurements
 		public string ScpiName { get; }
 		public IDataDictionary DataDictionary { get; }
 		public bool IsPaused { get; private set; }
-		public string MacModuleName { get; private set; }
 
 		public void Pause() => IsPaused = true;
 		public void Resume() => IsPaused = false;
 		public void RecallingState(Hashtable table) => ((ISaveRecallable)DataDictionary).SetDataCollection(table);
-		public void ConstructRelationWithMac(string moduleName) => MacModuleName = moduleName;
+		public void ConstructRelationWithMac(string moduleName) { }
 
 		/// <summary>The host stand-in has no WinForms front panel.</summary>
 		public static bool IsWpfPresentation() => true;

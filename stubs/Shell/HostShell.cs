@@ -12,6 +12,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Agilent.SA.Application;
+using Agilent.SA.Common.Log;
 using Agilent.SA.InstInterfaces;
 using Agilent.SA.NR5G;
 using Keysight.Ccl.Api.UI.Scpi;
@@ -74,7 +75,7 @@ namespace HostShell
 			{
 				while (e is TargetInvocationException && e.InnerException != null)
 					e = e.InnerException;
-				return "ERROR: " + e.Message;
+				return Log.Error(e.Message);
 			}
 		}
 
