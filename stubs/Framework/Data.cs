@@ -70,7 +70,6 @@ namespace Keysight.SA.Data
 
 	public interface IParameterArray
 	{
-		string Name { get; }
 		int Length { get; }
 		IParameter GetElement(int index);
 	}
@@ -222,13 +221,10 @@ namespace Keysight.SA.Data
 	{
 		private readonly T[] _items;
 
-		public ParameterArray(string name, IEnumerable<T> items)
+		public ParameterArray(IEnumerable<T> items)
 		{
-			Name = name;
 			_items = items.ToArray();
 		}
-
-		public string Name { get; }
 		public int Length => _items.Length;
 		public T this[int index] => _items[index];
 		public IParameter GetElement(int index) => _items[index];
@@ -236,17 +232,17 @@ namespace Keysight.SA.Data
 
 	public class BooleanParameterArray : ParameterArray<IBooleanParameter>, IBooleanParameterArray
 	{
-		public BooleanParameterArray(string name, IEnumerable<IBooleanParameter> items) : base(name, items) { }
+		public BooleanParameterArray(IEnumerable<IBooleanParameter> items) : base(items) { }
 	}
 
 	public class FrequencyParameterArray : ParameterArray<IFrequencyParameter>, IFrequencyParameterArray
 	{
-		public FrequencyParameterArray(string name, IEnumerable<IFrequencyParameter> items) : base(name, items) { }
+		public FrequencyParameterArray(IEnumerable<IFrequencyParameter> items) : base(items) { }
 	}
 
 	public class EnumParameterArray : ParameterArray<IEnumParameter>, IEnumParameterArray
 	{
-		public EnumParameterArray(string name, IEnumerable<IEnumParameter> items) : base(name, items) { }
+		public EnumParameterArray(IEnumerable<IEnumParameter> items) : base(items) { }
 	}
 
 	/// <summary>Named entries: parameters, parameter arrays, sub-dictionaries and any other object.</summary>
@@ -349,16 +345,16 @@ namespace Keysight.SA.Data
 			Add(name, new EnumValueParameter<T>(name, defaultValue));
 
 		public IBooleanParameterArray CreateBooleanParameterArray(string name, int length, bool defaultValue) =>
-			Add(name, new BooleanParameterArray(name, Enumerable.Range(0, length).Select(i => (IBooleanParameter)new BooleanParameter(name + "[" + i + "]", defaultValue))));
+			Add(name, new BooleanParameterArray(Enumerable.Range(0, length).Select(i => (IBooleanParameter)new BooleanParameter(name + "[" + i + "]", defaultValue))));
 
 		public IFrequencyParameterArray CreateFrequencyParameterArray(string name, int length, double defaultValue, double min, double max) =>
 			CreateFrequencyParameterArray(name, min, max, Enumerable.Repeat(defaultValue, length).ToArray());
 
 		public IFrequencyParameterArray CreateFrequencyParameterArray(string name, double min, double max, params double[] defaultValues) =>
-			Add(name, new FrequencyParameterArray(name, defaultValues.Select((d, i) => (IFrequencyParameter)new NumericParameter(name + "[" + i + "]", d, min, max, "Hz"))));
+			Add(name, new FrequencyParameterArray(defaultValues.Select((d, i) => (IFrequencyParameter)new NumericParameter(name + "[" + i + "]", d, min, max, "Hz"))));
 
 		public IEnumParameterArray CreateEnumParameterArray<T>(string name, int length, T defaultValue) where T : struct =>
-			Add(name, new EnumParameterArray(name, Enumerable.Range(0, length).Select(i => (IEnumParameter)new EnumValueParameter<T>(name + "[" + i + "]", defaultValue))));
+			Add(name, new EnumParameterArray(Enumerable.Range(0, length).Select(i => (IEnumParameter)new EnumValueParameter<T>(name + "[" + i + "]", defaultValue))));
 
 		public void Dispose() { }
 	}

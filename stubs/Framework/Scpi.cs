@@ -210,7 +210,7 @@ namespace Keysight.Ccl.Api.UI.Scpi
 			Root = new ScpiNode("", null, null);
 		}
 
-		public ScpiNode Root { get; }
+		private ScpiNode Root { get; }
 
 		private static IEnumerable<string> Split(string path) =>
 			Regex.Matches(path, @"\[:[^\]]+\](<[^>]*>)?|:?[^:\[]+").Cast<Match>().Select(m => m.Value);

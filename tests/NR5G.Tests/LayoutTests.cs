@@ -148,7 +148,7 @@ namespace NR5G.Tests
 				Assert.Equal(new[] { 10e6, 180e3, 270e3, 20e6 }, new[] { wide.Foffset_RAT, wide.SEM_rbw, wide.CHP_rbw, wide.Foffset_OBW });
 
 				// A bandwidth type that the mode does not know (held as another enum's number 7).
-				shell.Application.DataDictionary["MccMeasCcBWArray"] = new EnumParameterArray("MccMeasCcBWArray",
+				shell.Application.DataDictionary["MccMeasCcBWArray"] = new EnumParameterArray(
 					new IEnumParameter[] { new EnumValueParameter<LteDwGPUpConfigType>("Unknown", LteDwGPUpConfigType.Config7) });
 				Assert.Equal(new[] { 0, 100e3, 0, 5e6 }, new[] { narrow.Foffset_RAT, narrow.CHP_rbw, narrow.Foffset_OBW, narrow.ChannelSpacing });
 				Assert.Throws<InvalidOperationException>(() => narrow.SEM_rbw);
