@@ -103,10 +103,10 @@ namespace Agilent.SA.NR5G
 
         public override int NumberOfCarriers => _numerOfCarriersParameter.Value;
         /// <summary>
-        /// This count runs over the full carrier list, not just the first NumberOfCarriers.
+        /// This count runs over the first NumberOfCarriers only.
         /// </summary>
-        public override int NumberOfActiveCarriers => Carriers.Count(carrier => carrier.MeasureOn);
-        public override SingleCarrierInfo FirstActiveCarrier => Carriers.FirstOrDefault(carrier => carrier.MeasureOn);
+        public override int NumberOfActiveCarriers => Carriers.Take(NumberOfCarriers).Count(carrier => carrier.MeasureOn);
+        public override SingleCarrierInfo FirstActiveCarrier => Carriers.Take(NumberOfCarriers).FirstOrDefault(carrier => carrier.MeasureOn);
 
         /// <summary>
         /// Highest-frequency carrier among the first NumberOfCarriers. The strict comparison keeps
@@ -578,11 +578,11 @@ namespace Agilent.SA.NR5G
             var interferenceOffsetSide = (NR5GInterferenceOffsetSide)_dataDictionary.SafeGet<IEnumParameter>("InterferenceOffsetSide").Value;
             var interferenceOffset = _dataDictionary.SafeGet<IFrequencyParameter>("InterferenceFreqOffset").Value;
 
-            // Non-contiguous allocation, or an interference region set to outside, places the
+            // Contiguous allocation, or an interference region set to outside, places the
             // interferer relative to the edges of the whole band. Otherwise it sits in the gap
             // between sub-blocks 1 and 2, offset up from the top of sub-block 1 or down from the
             // bottom of sub-block 2. A side matching neither case leaves the frequency at 0.
-            if (carrierAllocation == NR5GCarrierAllocType.NonContiguous
+            if (carrierAllocation == NR5GCarrierAllocType.Contiguous
             || interferenceRegion == NR5GInterferenceRegionType.Outside)
             {
                 //interference outside subblock

@@ -21,7 +21,7 @@ namespace NR5G.Tests
 				Assert.Equal("35000000", shell.Execute("EntireCarrierInfo.ChpSpan?"));
 				Assert.Equal("42M5Hz", shell.Execute("EntireCarrierInfo.RFBWMHz?"));
 				Assert.Equal("1", shell.Execute("EntireCarrierInfo.UpperCarrierIndex?"));
-				Assert.Equal("15", shell.Execute("EntireCarrierInfo.NumberOfActiveCarriers?"));
+				Assert.Equal("2", shell.Execute("EntireCarrierInfo.NumberOfActiveCarriers?"));
 				Assert.Equal("1027500000", shell.Execute("EntireCarrierInfo.InterferenceStartFrequency?"));
 				shell.Run("MccMeasCcBWArray[2] = MHZ_20");
 				Assert.Equal("50000000", shell.Execute("EntireCarrierInfo.RFBW?"));
@@ -70,14 +70,30 @@ namespace NR5G.Tests
 		{
 			using (HostShell.HostShell shell = Host.ThreeCarriers())
 			{
+				// Contiguous: outside the whole band (987.5 to 1030 MHz) even with the region Inside.
 				shell.Run("InterferenceFreqOffset = 1 MHz");
 				Assert.Equal("1033500000", shell.Execute("EntireCarrierInfo.InterferenceStopFrequency?"));
-				shell.Run("InterferenceRegion = Outside", "InterferenceOffsetSide = LowerSide");
+				shell.Run("InterferenceOffsetSide = LowerSide");
 				Assert.Equal("984000000", shell.Execute("EntireCarrierInfo.InterferenceStartFrequency?"));
-				shell.Run("InterferenceRegion = Inside");
-				Assert.Equal("NaN", shell.Execute("EntireCarrierInfo.InterferenceStartFrequency?"));
+				// Non-contiguous and Inside: in the gap between 1002.5 and 1010 MHz.
 				shell.Run("CarrierAllocation = NonContiguous");
-				Assert.Equal("984000000", shell.Execute("EntireCarrierInfo.InterferenceStartFrequency?"));
+				Assert.Equal("1006500000", shell.Execute("EntireCarrierInfo.InterferenceStartFrequency?"));
+				shell.Run("InterferenceOffsetSide = UpperSide");
+				Assert.Equal("1006000000", shell.Execute("EntireCarrierInfo.InterferenceStopFrequency?"));
+				shell.Run("InterferenceRegion = Outside");
+				Assert.Equal("1033500000", shell.Execute("EntireCarrierInfo.InterferenceStopFrequency?"));
+			}
+		}
+
+		[Fact]
+		public void Only_the_configured_carriers_count_as_active()
+		{
+			using (HostShell.HostShell shell = Host.ThreeCarriers())
+			{
+				shell.Run("MeasureCarrier[0] = Off", "MeasureCarrier[1] = Off");
+				Assert.Equal("0", shell.Execute("CommonParametersAdapterRef.NumOfActiveCarriers?"));
+				Assert.Equal("On", shell.Execute("EntireCarrierInfo.CheckAllCarriersDisable()?"));
+				Assert.Null(Layout(shell).FirstActiveCarrier);
 			}
 		}
 
