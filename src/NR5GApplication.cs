@@ -169,7 +169,7 @@ namespace Agilent.SA.NR5G
 
 			// The carrier info must be in the dictionary before the adapter and the measurements
 			// are created, because both receive or look up "EntireCarrierInfo".
-			NR5GEntireCarrierInfo ecInfo = new NR5GEntireCarrierInfo(this, 16);
+			NR5GEntireCarrierInfo ecInfo = new NR5GEntireCarrierInfo(this, ApplicationFramework.MaxComponentCarriers);
 			this.DataDictionary.Add("EntireCarrierInfo", ecInfo);
 
 			NR5GParametersAdapter commonParamAdapter = new NR5GParametersAdapter(DataDictionary, ecInfo);
