@@ -401,13 +401,13 @@ namespace Agilent.SA.NR5G
 			{
 				m_extGainValueSelect.Value = ExtGain.BTS;
 				if (extGainEnum != null)
-					(extGainEnum as Keysight.SA.Data.IDataObject).Value = ExtGain.BTS;
+					extGainEnum.Value = ExtGain.BTS;
 			}
 			else
 			{
 				m_extGainValueSelect.Value = ExtGain.MS;
 				if (extGainEnum != null)
-					(extGainEnum as Keysight.SA.Data.IDataObject).Value = ExtGain.MS;
+					extGainEnum.Value = ExtGain.MS;
 
 			}
 		}	

@@ -373,7 +373,7 @@ namespace Agilent.SA.NR5G
                 // The parameter-set count equals the configured component carrier count, not the
                 // number of active carriers. With 4 configured carriers and 2 measured, this
                 // returns 4.
-                return ((IParameter<int>)_data.SafeGet<IIntParameter>("NumComponentCarriers")).Value;
+                return _data.SafeGet<IIntParameter>("NumComponentCarriers").Value;
             }
         }
 
@@ -384,7 +384,7 @@ namespace Agilent.SA.NR5G
                 // The stored enum value is cast straight to LteAdvCarrierAllocType, so the two
                 // enums must keep matching numeric values. Any allocation other than Contiguous
                 // counts as non-contiguous.
-                LteAdvCarrierAllocType allocType = (LteAdvCarrierAllocType)((IDataObject)_data.SafeGet<IEnumParameter>("CarrierAllocation")).Value;
+                LteAdvCarrierAllocType allocType = (LteAdvCarrierAllocType)_data.SafeGet<IEnumParameter>("CarrierAllocation").Value;
 
                 return allocType == LteAdvCarrierAllocType.Contiguous;
             }
