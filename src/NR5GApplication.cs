@@ -800,13 +800,6 @@ namespace Agilent.SA.NR5G
 			DependencyResolver.Add(new Common.DR.PureSuperiorDepInfo(DataDictionary, "AllocationBreakPoint", false));
 			DependencyResolver.Add(new Common.DR.PureSuperiorDepInfo(DataDictionary, "CarrierAllocation", false));
 			DependencyResolver.Add(new Common.DR.PureSuperiorDepInfo(DataDictionary, "DemodLinkType", false));
-			for (int i = 0; i < ApplicationFramework.MaxComponentCarriers; i++)
-			{
-				string ccSubName = i.ToString();
-                    DataDictionary ccDict = DataDictionary[NR5GNameStrings.NR5GPowerMeasParamSet[i]] as Keysight.SA.Data.DataDictionary;
-
-			}
-
 			DependencyResolver.Add(new Measurements.NR5GCommon.PresetToStandardDepInfo(DataDictionary));
 			DependencyResolver.Add(new Common.DR.PureSuperiorDepInfo(DataDictionary, "PresetToUlDlConfig", false));
 			DependencyResolver.Add(new Common.DR.PureSuperiorDepInfo(DataDictionary, "PresetToDwGPUpLenConfig", false));
@@ -959,7 +952,6 @@ namespace Agilent.SA.NR5G
 						// current settings rather than stale saved ones.
 						if (state2Restore < ApplicationFramework.MaxComponentCarriers)
 						{
-							int curNumCc = state2Restore;
 							foreach (KeyValuePair<string, IMeasurement> kvp in _measurementContainer)
 							{
 								IMeasurement current = kvp.Value;
@@ -971,7 +963,7 @@ namespace Agilent.SA.NR5G
 									// missing from the saved data, hash is null and the Remove
 									// call throws.
 									Hashtable hash = hashTabel[current.Name] as Hashtable;
-									for (int i = curNumCc; i < ApplicationFramework.MaxComponentCarriers; i++)
+									for (int i = state2Restore; i < ApplicationFramework.MaxComponentCarriers; i++)
 									{
 										hash.Remove(NR5GNameStrings.NR5GPowerMeasParamSet[i]);
 									}

@@ -483,7 +483,7 @@ namespace Agilent.SA.NR5G
         public override bool CheckAllCarriersDisable()
         {
             var nc = NumberOfCarriers;
-            var activeCarriersEnable = Carriers.Take(nc).Where(c => c.MeasureOn); ;
+            var activeCarriersEnable = Carriers.Take(nc).Where(c => c.MeasureOn);
             return !activeCarriersEnable.Any();
         }
 
