@@ -37,12 +37,12 @@ namespace Agilent.SA.NR5G
                 nr5gSingleCarrierInfo.SetCarrierOffsetDataObject(carrierOffset[i]);
             }
             
-            _numerOfCarriersParameter = _dataDictionary.SafeGet<IIntParameter>("NumComponentCarriers");
+            _numberOfCarriersParameter = _dataDictionary.SafeGet<IIntParameter>("NumComponentCarriers");
         }
 
         private readonly IApplication _application;
         private readonly IDataDictionary _dataDictionary;
-        private readonly IIntParameter _numerOfCarriersParameter;
+        private readonly IIntParameter _numberOfCarriersParameter;
         private readonly IList<SingleCarrierInfo> _carriers;
         public override IList<SingleCarrierInfo> Carriers => _carriers;
         public override List<int> LteAdvAscendingOrderCarrierIndexList { get; } =
@@ -52,7 +52,7 @@ namespace Agilent.SA.NR5G
         {
             // Only the first NumComponentCarriers slots are considered; the rest stay allocated
             // but are ignored.
-            var nc = _numerOfCarriersParameter.Value;
+            var nc = _numberOfCarriersParameter.Value;
             return Carriers.Take(nc)
                 .Where(c => c.SubBlockIndex == subblockIndex)
                 .ToList();
@@ -101,7 +101,7 @@ namespace Agilent.SA.NR5G
             indexVsFrequencyList.Clear();
         }
 
-        public override int NumberOfCarriers => _numerOfCarriersParameter.Value;
+        public override int NumberOfCarriers => _numberOfCarriersParameter.Value;
         /// <summary>
         /// This count runs over the first NumberOfCarriers only.
         /// </summary>
@@ -379,9 +379,9 @@ namespace Agilent.SA.NR5G
                 // Min and Max throw InvalidOperationException when NumberOfCarriers is 0, so at
                 // least one carrier must be configured. All configured carriers are included here,
                 // whether or not MeasureOn is set.
-                var activeCarriers = Carriers.Take(NumberOfCarriers);
-                var chpLower = activeCarriers.Select(c => c.ChpIntegBandStartFrequency).Min();
-                var chpUpper = activeCarriers.Select(c => c.ChpIntegBandStopFrequency).Max();
+                var configuredCarriers = Carriers.Take(NumberOfCarriers);
+                var chpLower = configuredCarriers.Select(c => c.ChpIntegBandStartFrequency).Min();
+                var chpUpper = configuredCarriers.Select(c => c.ChpIntegBandStopFrequency).Max();
 
                 return chpUpper - chpLower;
             }
@@ -391,11 +391,11 @@ namespace Agilent.SA.NR5G
         {
             get
             {
-                var activeCarriers = Carriers.Take(NumberOfCarriers);
-                var chpLower = activeCarriers.Select(c => c.ChSpacingStartFrequency).Min();
-                var chpUpper = activeCarriers.Select(c => c.ChSpacingStopFrequency).Max();
+                var configuredCarriers = Carriers.Take(NumberOfCarriers);
+                var spacingLower = configuredCarriers.Select(c => c.ChSpacingStartFrequency).Min();
+                var spacingUpper = configuredCarriers.Select(c => c.ChSpacingStopFrequency).Max();
 
-                return chpUpper - chpLower;
+                return spacingUpper - spacingLower;
             }
         }
 
@@ -483,14 +483,14 @@ namespace Agilent.SA.NR5G
         public override bool CheckAllCarriersDisable()
         {
             var nc = NumberOfCarriers;
-            var activeCarriersEnable = Carriers.Take(nc).Where(c => c.MeasureOn);
-            return !activeCarriersEnable.Any();
+            var enabledCarriers = Carriers.Take(nc).Where(c => c.MeasureOn);
+            return !enabledCarriers.Any();
         }
 
         public override bool CheckSubblockAllCarriersDisable(int subblockIndex)
         {
-            var activeCarriersEnable = GetSubblockCarrierInfos(subblockIndex).Where(c => c.MeasureOn);
-            return !activeCarriersEnable.Any();
+            var enabledCarriers = GetSubblockCarrierInfos(subblockIndex).Where(c => c.MeasureOn);
+            return !enabledCarriers.Any();
         }
 
         /// <summary>
@@ -502,8 +502,8 @@ namespace Agilent.SA.NR5G
             var result = double.MaxValue;
             // MeasureOn is not checked here; every configured carrier of the sub-block contributes
             // to its edge.
-            var allActiveCarriers = Carriers.Take(NumberOfCarriers).Where(c => c.SubBlockIndex == subBlockIndex);
-            var lowerValues = allActiveCarriers.Select(c => c.StartFrequencyDefinedByFoffsetRAT);
+            var subBlockCarriers = Carriers.Take(NumberOfCarriers).Where(c => c.SubBlockIndex == subBlockIndex);
+            var lowerValues = subBlockCarriers.Select(c => c.StartFrequencyDefinedByFoffsetRAT);
             if (!lowerValues.Any()) return double.NaN;
             result = lowerValues.Min();
             return result;
@@ -512,8 +512,8 @@ namespace Agilent.SA.NR5G
         public override double SubBlockUpperEdge(int subBlockIndex)
         {
             var result = double.MinValue;
-            var allActiveCarriers = Carriers.Take(NumberOfCarriers).Where(c => c.SubBlockIndex == subBlockIndex);
-            var upperValues = allActiveCarriers.Select(c => c.StopFrequencyDefinedByFoffsetRAT);
+            var subBlockCarriers = Carriers.Take(NumberOfCarriers).Where(c => c.SubBlockIndex == subBlockIndex);
+            var upperValues = subBlockCarriers.Select(c => c.StopFrequencyDefinedByFoffsetRAT);
             if (!upperValues.Any()) return double.NaN;
             result = upperValues.Max();
             return result;
@@ -537,11 +537,11 @@ namespace Agilent.SA.NR5G
         public override double SubBlockGap(int lowerSubBlockIndex)
         {
 
-            var upperCarrierIndex = lowerSubBlockIndex + 1;
-            var upperCarrierLeftEdge = SubBlockLowerEdge(upperCarrierIndex);
-            var lowerCarrierRightEdge = SubBlockUpperEdge(lowerSubBlockIndex);
+            var upperSubBlockIndex = lowerSubBlockIndex + 1;
+            var upperSubBlockLowerEdge = SubBlockLowerEdge(upperSubBlockIndex);
+            var lowerSubBlockUpperEdge = SubBlockUpperEdge(lowerSubBlockIndex);
 
-            return upperCarrierLeftEdge - lowerCarrierRightEdge;
+            return upperSubBlockLowerEdge - lowerSubBlockUpperEdge;
         }
 
         public override double MaxNominalGB
@@ -605,12 +605,12 @@ namespace Agilent.SA.NR5G
                 switch (interferenceOffsetSide)
                 {
                     case NR5GInterferenceOffsetSide.UpperSide:
-                        var subblock01UpperEdge = SubBlockUpperEdge(1);
-                        interferenceFreq = subblock01UpperEdge + interferenceOffset;
+                        var subblock1UpperEdge = SubBlockUpperEdge(1);
+                        interferenceFreq = subblock1UpperEdge + interferenceOffset;
                         break;
                     case NR5GInterferenceOffsetSide.LowerSide:
-                        var subblock23LowerEdge = SubBlockLowerEdge(2);
-                        interferenceFreq = subblock23LowerEdge - interferenceOffset;
+                        var subblock2LowerEdge = SubBlockLowerEdge(2);
+                        interferenceFreq = subblock2LowerEdge - interferenceOffset;
                         break;
                 }
             }

@@ -320,10 +320,10 @@ namespace Agilent.SA.NR5G
 
         public IEnumParameter DemodLteBw(int paramSetIndex)
         {
-            IEnumParameterArray result = _data.SafeGet<IEnumParameterArray>("MccMeasCcBWArray");
+            IEnumParameterArray bwArray = _data.SafeGet<IEnumParameterArray>("MccMeasCcBWArray");
             // The parameter set index selects an element from the per-carrier bandwidth array, so
             // it must lie within that array's length.
-            return result[paramSetIndex];
+            return bwArray[paramSetIndex];
         }
 
         /// <summary>
@@ -421,8 +421,8 @@ namespace Agilent.SA.NR5G
             {
                 // The upper carrier index is used directly to index the carrier list, so the
                 // outermost carrier's channel spacing is returned.
-                int activeCarrierNum = _entireCarrierInfo.UpperCarrierIndex;
-                return _entireCarrierInfo.Carriers[activeCarrierNum].ChannelSpacing;
+                int carrierIndex = _entireCarrierInfo.UpperCarrierIndex;
+                return _entireCarrierInfo.Carriers[carrierIndex].ChannelSpacing;
             }
         }
 
@@ -430,8 +430,8 @@ namespace Agilent.SA.NR5G
         {
             get
             {
-                int activeCarrierNum = _entireCarrierInfo.LowerCarrierIndex;
-                return _entireCarrierInfo.Carriers[activeCarrierNum].ChannelSpacing;
+                int carrierIndex = _entireCarrierInfo.LowerCarrierIndex;
+                return _entireCarrierInfo.Carriers[carrierIndex].ChannelSpacing;
             }
         }
 
