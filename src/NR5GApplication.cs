@@ -625,12 +625,12 @@ namespace Agilent.SA.NR5G
 			{
 				// This is the highest valid carrier index, used as the upper bound of the CCARrier
 				// suffix range. For example, with 16 carriers the range is "<0,15>".
-				string cc15 = (ApplicationFramework.MaxComponentCarriers - 1).ToString();
+				string lastCcIndex = (ApplicationFramework.MaxComponentCarriers - 1).ToString();
 				NR5GChannelInfoParameterFactory fac = null;
 			NR5GChannelInfoParameterAgrs args = CreateChannelParameterArgs();
 				NR5GSAMManager SAMManager = new NR5GSAMManager(DataDictionary);
 
-				IEnumParameterArray dwDataCCSettingArray = DataDictionary.SafeGet<IEnumParameterArray>("MccMeasCcBWArray"); // Get as an EnumParameterArray
+				IEnumParameterArray ccBWArray = DataDictionary.SafeGet<IEnumParameterArray>("MccMeasCcBWArray"); // Get as an EnumParameterArray
 
 				for (int i = 0; i < ApplicationFramework.MaxComponentCarriers; i++)
 				{
@@ -639,14 +639,14 @@ namespace Agilent.SA.NR5G
 					// name is also the key used to add it to the parent.
 					DataDictionary ccSubDict = new Keysight.SA.Data.DataDictionary(NR5GNameStrings.NR5GPowerMeasParamSet[i]) { Parent = DataDictionary };
 
-				fac = new NR5GChannelInfoParameterFactory("[:SENSe]:CCARrier<0," + cc15 + ">", args);
+				fac = new NR5GChannelInfoParameterFactory("[:SENSe]:CCARrier<0," + lastCcIndex + ">", args);
                     //Subfactory
                     DataCollector.Collect(fac, ccSubDict, false, ScpiExtender);
 
                     // The demodulation bandwidth element of the shared per-carrier array is added
                     // to each sub-dictionary under "DemodBW", so both names refer to the same
                     // element.
-                    IParameter demodBW = dwDataCCSettingArray[i];
+                    IParameter demodBW = ccBWArray[i];
                     ccSubDict.Add("DemodBW", demodBW);
 
 					DataDictionary.Add(ccSubDict.Name, ccSubDict);
@@ -936,21 +936,21 @@ namespace Agilent.SA.NR5G
 			{
 				// A file that has neither the legacy name nor this application's table is ignored,
 				// and nothing is restored.
-				Hashtable hashTabel = data[ApplicationName] as Hashtable;
-				if (hashTabel != null)
+				Hashtable hashTable = data[ApplicationName] as Hashtable;
+				if (hashTable != null)
 				{
 					// This defaults to one carrier when the file does not record
 					// NumComponentCarriers; in that case nothing is trimmed.
-					int state2Restore = 1;
-					if (hashTabel.Contains("NumComponentCarriers"))
+					int savedNumCc = 1;
+					if (hashTable.Contains("NumComponentCarriers"))
 					{
-						state2Restore = (int)hashTabel["NumComponentCarriers"];
+						savedNumCc = (int)hashTable["NumComponentCarriers"];
 						// When fewer carriers were saved than the maximum, the per-carrier entries
 						// above that count are removed from the saved measurement tables before
 						// the base restore. For example, with 3 saved carriers and a maximum of
 						// 16, entries 3 through 15 are dropped, so those carriers keep their
 						// current settings rather than stale saved ones.
-						if (state2Restore < ApplicationFramework.MaxComponentCarriers)
+						if (savedNumCc < ApplicationFramework.MaxComponentCarriers)
 						{
 							foreach (KeyValuePair<string, IMeasurement> kvp in _measurementContainer)
 							{
@@ -962,8 +962,8 @@ namespace Agilent.SA.NR5G
 									// trimmed. If either name is present in the container but
 									// missing from the saved data, hash is null and the Remove
 									// call throws.
-									Hashtable hash = hashTabel[current.Name] as Hashtable;
-									for (int i = state2Restore; i < ApplicationFramework.MaxComponentCarriers; i++)
+									Hashtable hash = hashTable[current.Name] as Hashtable;
+									for (int i = savedNumCc; i < ApplicationFramework.MaxComponentCarriers; i++)
 									{
 										hash.Remove(NR5GNameStrings.NR5GPowerMeasParamSet[i]);
 									}
@@ -986,10 +986,10 @@ namespace Agilent.SA.NR5G
 			node.AddChild(subBlockNode);
 
 			//*,0 and 1 restricted, 2 to 15 is valid, default is 2
-			NumericSuffixDataElement mchSbBlockIndex = new NumericSuffixDataElement(2);
+			NumericSuffixDataElement subBlockIndex = new NumericSuffixDataElement(2);
 			// The suffix element starts at 2, so a query without an explicit suffix reads
 			// sub-block 2.
-			subBlockNode.NumericSuffix = mchSbBlockIndex;
+			subBlockNode.NumericSuffix = subBlockIndex;
 			
 			Accuracy accu = AccuracyFactory.Fixed(10);
 
@@ -997,29 +997,29 @@ namespace Agilent.SA.NR5G
 			FrequencyDataElement BWele = new FrequencyDataElement(defaultBW, accu, -1e10, 1e10);
 			// The SCPI suffix is one-based while the array is zero-based, so suffix n reads
 			// element n-1; with the default suffix 2 the query returns element 1.
-			UIAction getSBBW = new QueryUIAction(new Func<int, double>((int index) => DataDictionary.SafeGet<IFrequencyParameterArray>("SubBlockBandWidth")[index - 1].Value), BWele, mchSbBlockIndex);
+			UIAction getSBBW = new QueryUIAction(new Func<int, double>((int index) => DataDictionary.SafeGet<IFrequencyParameterArray>("SubBlockBandWidth")[index - 1].Value), BWele, subBlockIndex);
 			var param1 = new ScpiNumericParameter<double>(BWele);
 			ScpiQuery queryBW = new ScpiQuery(null, getSBBW, param1);
-			var BWndNode = new ScpiNode("BWIDth", null, queryBW);
+			var BWNode = new ScpiNode("BWIDth", null, queryBW);
 
-			subBlockNode.AddChild(BWndNode);
+			subBlockNode.AddChild(BWNode);
 
 
 			double defaultCF = DataDictionary.SafeGet<IFrequencyParameterArray>("SubBlockCenterFreq")[0].DefaultValue;
 			FrequencyDataElement CFele = new FrequencyDataElement(defaultCF, accu, -1e10, 1e10);
-			UIAction getSBCF = new QueryUIAction(new Func<int, double>((int index) => DataDictionary.SafeGet<IFrequencyParameterArray>("SubBlockCenterFreq")[index - 1].Value), CFele, mchSbBlockIndex);
+			UIAction getSBCF = new QueryUIAction(new Func<int, double>((int index) => DataDictionary.SafeGet<IFrequencyParameterArray>("SubBlockCenterFreq")[index - 1].Value), CFele, subBlockIndex);
 			var param2 = new ScpiNumericParameter<double>(CFele);
 			ScpiQuery queryCF = new ScpiQuery(null, getSBCF, param2);
-			var CFndNode = new ScpiNode("CENTer", null, queryCF);
+			var CFNode = new ScpiNode("CENTer", null, queryCF);
 
-			subBlockNode.AddChild(CFndNode);
+			subBlockNode.AddChild(CFNode);
 
 			double defaultSBGap = DataDictionary.SafeGet<IFrequencyParameter>("SubBlockGap").DefaultValue;
-			FrequencyDataElement SBGape = new FrequencyDataElement(defaultSBGap, accu, -1e10, 1e10);
+			FrequencyDataElement SBGapEle = new FrequencyDataElement(defaultSBGap, accu, -1e10, 1e10);
 			// The gap is a single value, so the suffix index is ignored and every SBLock suffix
 			// returns the same gap.
-			UIAction getSBGap = new QueryUIAction(new Func<int, double>((int index) => DataDictionary.SafeGet<IFrequencyParameter>("SubBlockGap").Value), SBGape, mchSbBlockIndex);
-			var param3 = new ScpiNumericParameter<double>(SBGape);
+			UIAction getSBGap = new QueryUIAction(new Func<int, double>((int index) => DataDictionary.SafeGet<IFrequencyParameter>("SubBlockGap").Value), SBGapEle, subBlockIndex);
+			var param3 = new ScpiNumericParameter<double>(SBGapEle);
 			ScpiQuery querySBGap = new ScpiQuery(null, getSBGap, param3);
 			var SBGapNode = new ScpiNode("GAP", null, querySBGap);
 
